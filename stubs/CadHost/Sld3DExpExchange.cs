@@ -1,11 +1,10 @@
 namespace SolidWorks.Interop.swdocumentmgr
 {
     /// <summary>
-    /// The Guid and TypeIdentifier tie this local enum to the COM type library type, so values must
+    /// The Guid ties this enum to the COM type library type, so values must
     /// match that library exactly.
     /// </summary>
     [System.Runtime.InteropServices.Guid("46AC2AEE-4EE9-4A29-9966-78300320C0F6")]
-    [System.Runtime.InteropServices.TypeIdentifier("4F55C30F-4CFD-49E9-A1A2-00C161EF4395", "SolidWorks.Interop.swdocumentmgr.SwDmDocumentType")]
     public enum SwDmDocumentType
     {
         /// <summary>
@@ -21,7 +20,6 @@ namespace SolidWorks.Interop.swdocumentmgr
 namespace SolidWorks.Interop.swdocumentmgr
 {
     [System.Runtime.InteropServices.Guid("DFE025C8-3F62-4EBF-9DD9-7CE27AF2D2A9")]
-    [System.Runtime.InteropServices.TypeIdentifier("4F55C30F-4CFD-49E9-A1A2-00C161EF4395", "SolidWorks.Interop.swdocumentmgr.SwDmPreviewError")]
     public enum SwDmPreviewError
     {
         /// <summary>
@@ -38,13 +36,12 @@ namespace SolidWorks.Interop.swdocumentmgr
 namespace SolidWorks.Interop.swpublished
 {
     /// <summary>
-    /// Embedded interop interface: the Guid and method order define the COM vtable, so methods must
+    /// Interop interface: the Guid and method order define the COM vtable, so methods must
     /// not be reordered, renamed or added.
     /// </summary>
     [System.Runtime.InteropServices.ComImport]
     [System.Runtime.InteropServices.Guid("DA306A0D-EAC5-4406-8610-B1DA805D9270")]
     [System.Runtime.InteropServices.InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
-    [System.Runtime.InteropServices.TypeIdentifier]
     public interface ISwAddin
     {
         /// <summary>

@@ -1,0 +1,48 @@
+// Stands in for the CAD host's internal library (SWDSInternalLib) through which an add-in joins
+// the host's drag and drop: the host calls each registered handler while something is dragged
+// over its window and when it is dropped there.
+namespace SWDSInternalLib
+{
+    public interface SldWorksDSInternal
+    {
+        Token GetToken(string name, string[] interfaces);
+
+        void RegisterCustomDragCallback(Token token, int cookie, CustomDragCallbackHandler handler);
+
+        void UnregisterCustomDragCallback(Token token, int cookie, CustomDragCallbackHandler handler);
+    }
+
+    /// <summary>
+    /// Names the caller and the interfaces it asks for.
+    /// </summary>
+    public class Token
+    {
+        public Token(string name, string[] interfaces)
+        {
+            Name = name;
+            Interfaces = interfaces;
+        }
+
+        public string Name { get; }
+
+        public string[] Interfaces { get; }
+    }
+
+    /// <summary>
+    /// Base of an add-in's drag handler; the host calls it through ICustomDragCallbackHandler.
+    /// </summary>
+    public class CustomDragCallbackHandler
+    {
+    }
+
+    public interface ICustomDragCallbackHandler
+    {
+        void DragDropNotify(object NotifySource, int NotifySourceType, object inputArg, int Cookie, int DropEffect, double X, double Y);
+
+        void DragEnterNotify(object NotifySource, int NotifySourceType, object DataObject, int GrfKeyState, double X, double Y, ref int Cookie, ref int DropEffect);
+
+        void DragLeaveNotify(object NotifySource, int NotifySourceType);
+
+        void DragOverNotify(object NotifySource, int NotifySourceType, object DataObject, int GrfKeyState, double X, double Y, int Cookie, ref int DropEffect);
+    }
+}
