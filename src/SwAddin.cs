@@ -8,21 +8,16 @@ using Microsoft.Win32;
 using System.Windows;
 using SolidWorks.Interop.sldworks;
 using SolidWorksTools;
-using SolidWorksTools.File;
 using SolidWorks.Interop.swconst;
 using System.ComponentModel;
 using System.Diagnostics.Eventing.Reader;
 using Xceed.Zip;
 using SWDSInternalLib;
 using System.Text;
-using MainWindowWpf;
 using System.IO;
 using System.Collections.Generic;
 using SolidWorks.Interop.swpublished;
 using SolidWorks.Interop.swdocumentmgr;
-using Sld3DExpExchangeEvents;
-using Sld3DExpExchangeDragDrop;
-using Sld3DExpExchangeUtilities;
 
 namespace sld3DExpExchangeAddin
 {
