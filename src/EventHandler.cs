@@ -7,7 +7,6 @@ using Microsoft.Win32;
 using SolidWorks.Interop.sldworks;
 using SolidWorks.Interop.swconst;
 using SolidWorksTools;
-using SolidWorksTools.File;
 
 namespace sld3DExpExchangeAddin
 {
@@ -115,6 +114,25 @@ namespace sld3DExpExchangeAddin
             m_modDocPart = (ModelDoc2)modDoc;
         }
 
+        public override bool AttachEventHandlers()
+        {
+            m_PartDoc.FileSavePostNotify += M_PartDoc_FileSavePostNotify;
+            m_PartDoc.DeleteSelectionPreNotify += Doc_DeleteSelectionPreNotify;
+            m_PartDoc.DestroyNotify += OnDestroy;
+            ConnectModelViews();
+            return true;
+        }
+
+        public override bool DetachEventHandlers()
+        {
+            m_PartDoc.FileSavePostNotify -= M_PartDoc_FileSavePostNotify;
+            m_PartDoc.DeleteSelectionPreNotify -= Doc_DeleteSelectionPreNotify;
+            m_PartDoc.DestroyNotify -= OnDestroy;
+            DisconnectModelViews();
+            m_userAddin.DetachModelEventHandler(m_document);
+            return true;
+        }
+
         int M_PartDoc_FileSavePostNotify(int saveType, string FileName)
         {
 
@@ -182,6 +200,27 @@ namespace sld3DExpExchangeAddin
         {
             m_AssemblyDoc = (AssemblyDoc)m_document;
             m_modDocAssembly = (ModelDoc2)modDoc;
+        }
+
+        public override bool AttachEventHandlers()
+        {
+            m_AssemblyDoc.FileSavePostNotify += M_AssemblyDoc_FileSavePostNotify;
+            m_AssemblyDoc.DeleteSelectionPreNotify += Doc_DeleteSelectionPreNotify;
+            m_AssemblyDoc.DestroyNotify += OnDestroy;
+            m_AssemblyDoc.AddItemNotify += M_AssemblyDoc_AddItemNotify;
+            ConnectModelViews();
+            return true;
+        }
+
+        public override bool DetachEventHandlers()
+        {
+            m_AssemblyDoc.FileSavePostNotify -= M_AssemblyDoc_FileSavePostNotify;
+            m_AssemblyDoc.DeleteSelectionPreNotify -= Doc_DeleteSelectionPreNotify;
+            m_AssemblyDoc.DestroyNotify -= OnDestroy;
+            m_AssemblyDoc.AddItemNotify -= M_AssemblyDoc_AddItemNotify;
+            DisconnectModelViews();
+            m_userAddin.DetachModelEventHandler(m_document);
+            return true;
         }
 
 
@@ -254,6 +293,21 @@ namespace sld3DExpExchangeAddin
             m_modelView = (ModelView)mv;
             m_SwApp = m_userAddin.SwApp;
             m_DocEventHandler = doc;
+        }
+
+        public bool AttachEventHandlers()
+        {
+            m_modelView.DestroyNotify2 += OnDestroy;
+            m_modelView.RepaintNotify += OnRepaint;
+            return true;
+        }
+
+        public bool DetachEventHandlers()
+        {
+            m_modelView.DestroyNotify2 -= OnDestroy;
+            m_modelView.RepaintNotify -= OnRepaint;
+            m_DocEventHandler.DetachModelViewEventHandler(m_modelView);
+            return true;
         }
 
 

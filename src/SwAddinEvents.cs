@@ -1,0 +1,36 @@
+namespace sld3DExpExchangeAddin
+{
+    /// <summary>
+    /// The host's application events, joined to the handlers in SwAddin.cs.
+    /// </summary>
+    public partial class SwAddin
+    {
+        /// <summary>
+        /// The panel's string table, for the static methods of SwAddin.
+        /// </summary>
+        static ResourceStringsHelper ResString
+        {
+            get { return MainWindowWpf.ResString; }
+        }
+
+        public bool AttachSwEvents()
+        {
+            SwEventPtr.FileOpenPostNotify += FileOpenPostNotify;
+            SwEventPtr.FileNewNotify2 += OnFileNew;
+            SwEventPtr.ActiveDocChangeNotify += OnDocChange;
+            SwEventPtr.DocumentLoadNotify2 += OnDocLoad;
+            SwEventPtr.ActiveModelDocChangeNotify += OnModelChange;
+            return true;
+        }
+
+        public bool DetachSwEvents()
+        {
+            SwEventPtr.FileOpenPostNotify -= FileOpenPostNotify;
+            SwEventPtr.FileNewNotify2 -= OnFileNew;
+            SwEventPtr.ActiveDocChangeNotify -= OnDocChange;
+            SwEventPtr.DocumentLoadNotify2 -= OnDocLoad;
+            SwEventPtr.ActiveModelDocChangeNotify -= OnModelChange;
+            return true;
+        }
+    }
+}
