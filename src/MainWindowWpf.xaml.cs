@@ -726,6 +726,8 @@ namespace sld3DExpExchangeAddin
                 sbtnAddFiles.Text = ResString.GetResourceString(ResourceStrings.AddFiles);
                 sbtnWorkspace.Content = ResString.GetResourceString(ResourceStrings.Package);
                 sbtnWorkspace.Text = ResString.GetResourceString(ResourceStrings.Package);
+                menuItemCopyPath.Header = ResString.GetResourceString(ResourceStrings.Copy);
+                btnSetting.ToolTip = ResString.GetResourceString(ResourceStrings.ToolTip_Setting);
             }
         }
 
