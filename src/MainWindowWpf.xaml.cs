@@ -492,8 +492,8 @@ namespace sld3DExpExchangeAddin
                 if (m_curWrkSpc.Dictionary_PkgFileName_FilePath.ContainsKey(tempfilename)) continue;
                 m_curWrkSpc.Dictionary_PkgFileName_FilePath.Add(tempfilename, filepath);
                 // Status precedence, in order: read-only permission, then missing file (Excluded
-                // when purpose_key is "exclude", otherwise Deleted), then Added permission, then
-                // the MD5 comparison.
+                // when purpose_key is "exclude", otherwise Deleted), then open with unsaved changes
+                // (Modified*), then Added permission, then the MD5 comparison.
                 if (m_curWrkSpc.DtWSData.Rows[parentFileStatus][Convert.ToInt32(gridColumnNO.permission)].ToString() == READONLY)
                 {
                     m_curWrkSpc.DtWSData.Rows[parentFileStatus][Convert.ToInt32(gridColumnNO.Status)] = READONLY;
@@ -510,7 +510,7 @@ namespace sld3DExpExchangeAddin
                     continue;
                 }
 
-                if (String.IsNullOrEmpty(filepath) && SwAddin.isFileOpenInSW(filepath) && SwAddin.isFileDirtyInSW(filepath))
+                if (!String.IsNullOrEmpty(filepath) && SwAddin.isFileOpenInSW(filepath) && SwAddin.isFileDirtyInSW(filepath))
                 {
                     m_curWrkSpc.DtWSData.Rows[parentFileStatus][Convert.ToInt32(gridColumnNO.Status)] = MODIFIEDSTAR;
                     continue;
