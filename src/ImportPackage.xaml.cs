@@ -64,7 +64,7 @@ namespace sld3DExpExchangeAddin
             if (PackageWorkspace != null)
             {
                 currentWorkspaceName = tbworspaceName.Text;
-                string workspaceFolder = MainWindowWpf.getWorkspaceFolder();
+                string workspaceFolder = this.textBoxWSFolder.Text;
                 string newworspacePath = workspaceFolder + "\\" + currentWorkspaceName;
                 string dirName = currentWorkspaceName;
                 // A folder with this name can exist without being registered. A tick count is then

@@ -6,11 +6,12 @@ namespace sld3DExpExchangeAddin
     public partial class SwAddin
     {
         /// <summary>
-        /// The panel's string table, for the static methods of SwAddin.
+        /// The panel's string table, for the static methods of SwAddin; made here when no panel
+        /// has made it yet, as when the add-in is registered.
         /// </summary>
         static ResourceStringsHelper ResString
         {
-            get { return MainWindowWpf.ResString; }
+            get { return MainWindowWpf.ResString ?? (MainWindowWpf.ResString = new ResourceStringsHelper(null)); }
         }
 
         public bool AttachSwEvents()

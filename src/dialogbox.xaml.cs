@@ -45,7 +45,7 @@ namespace sld3DExpExchangeAddin
 
         /// <summary>
         /// Shows the dialog modally, over owner when one is given, with caption as its window
-        /// title. Returns true for OK or Yes, false for No and null when it is closed without a
+        /// title. Returns true for OK or Yes, and false for No or when it is closed without a
         /// choice.
         /// </summary>
         public static bool? ShowDialog(string title, string message, Type type, string caption, BackDialogStyle style = BackDialogStyle.None, Window owner = null)
