@@ -1,7 +1,8 @@
 // Stands in for the CAD host (SolidWorks.Interop.sldworks), a whole CAD program that is not
 // rebuilt. It keeps in memory the documents that it opens from their files and the components
 // added to assemblies, raises the events that the add-in subscribes to, and shows the add-in's
-// task pane in a plain WinForms window. It has no geometry, no rebuild and no graphics.
+// task pane in a plain WinForms window, whose menu opens, saves and closes documents and deletes a
+// configuration. It has no geometry, no rebuild and no graphics.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -54,6 +55,7 @@ namespace SolidWorks.Interop.sldworks
     /// </summary>
     public class SldWorks : ISldWorks, SldWorksDSInternal
     {
+        private const string Title = "CAD host stand-in";
         private readonly List<ModelDoc2> m_documents = new List<ModelDoc2>();
         private readonly Dictionary<string, List<string>> m_references = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<int, CustomDragCallbackHandler> m_dragHandlers = new Dictionary<int, CustomDragCallbackHandler>();
@@ -63,9 +65,22 @@ namespace SolidWorks.Interop.sldworks
 
         public SldWorks()
         {
-            MainWindow = new Form { Text = "CAD host stand-in", Width = 1000, Height = 700, AllowDrop = true };
+            MainWindow = new Form { Text = Title, Width = 1000, Height = 700, AllowDrop = true };
             MainWindow.DragEnter += MainWindow_DragEnter;
             MainWindow.DragDrop += MainWindow_DragDrop;
+            MainWindow.Menu = new MainMenu(new[]
+            {
+                new MenuItem("&File", new[]
+                {
+                    new MenuItem("&Open...", MenuOpen_Click),
+                    new MenuItem("&Save", MenuSave_Click),
+                    new MenuItem("&Close", MenuClose_Click)
+                }),
+                new MenuItem("&Edit", new[]
+                {
+                    new MenuItem("&Delete configuration", MenuDeleteConfiguration_Click)
+                })
+            });
         }
 
         public event Func<string, int> FileOpenPostNotify;
@@ -174,6 +189,7 @@ namespace SolidWorks.Interop.sldworks
             if (m_activeDoc == doc)
             {
                 m_activeDoc = null;
+                MainWindow.Text = Title;
             }
             doc.Destroy();
         }
@@ -298,10 +314,63 @@ namespace SolidWorks.Interop.sldworks
             if (m_activeDoc != doc)
             {
                 m_activeDoc = doc;
+                MainWindow.Text = Title + " - " + doc.GetPathName();
                 ActiveDocChangeNotify?.Invoke();
                 ActiveModelDocChangeNotify?.Invoke();
             }
             doc.Repaint();
+        }
+
+        /// <summary>
+        /// File > Open: opens a part, an assembly or a drawing, its type told by its extension.
+        /// </summary>
+        private void MenuOpen_Click(object sender, EventArgs e)
+        {
+            using (var dialog = new OpenFileDialog { Filter = "Parts, assemblies and drawings|*.sldprt;*.sldasm;*.slddrw" })
+            {
+                if (dialog.ShowDialog(MainWindow) != DialogResult.OK)
+                {
+                    return;
+                }
+                string extension = Path.GetExtension(dialog.FileName).ToLowerInvariant();
+                swDocumentTypes_e type = extension == ".sldasm" ? swDocumentTypes_e.swDocASSEMBLY
+                    : extension == ".slddrw" ? swDocumentTypes_e.swDocDRAWING : swDocumentTypes_e.swDocPART;
+                int errors = 0;
+                int warnings = 0;
+                OpenDoc6(dialog.FileName, (int)type, (int)swOpenDocOptions_e.swOpenDocOptions_Silent, "", ref errors, ref warnings);
+            }
+        }
+
+        /// <summary>
+        /// File > Save: saves the active document onto its own path.
+        /// </summary>
+        private void MenuSave_Click(object sender, EventArgs e)
+        {
+            m_activeDoc?.SaveAs3(m_activeDoc.GetPathName(), 0, 0);
+        }
+
+        /// <summary>
+        /// File > Close: closes the active document.
+        /// </summary>
+        private void MenuClose_Click(object sender, EventArgs e)
+        {
+            if (m_activeDoc != null)
+            {
+                CloseDoc(m_activeDoc.GetPathName());
+            }
+        }
+
+        /// <summary>
+        /// Edit > Delete configuration: selects a configuration of the active document and deletes
+        /// the selection.
+        /// </summary>
+        private void MenuDeleteConfiguration_Click(object sender, EventArgs e)
+        {
+            if (m_activeDoc != null)
+            {
+                ((SelectionMgr)m_activeDoc.SelectionManager).Select((int)swSelectType_e.swSelCONFIGURATIONS);
+                m_activeDoc.DeleteSelection();
+            }
         }
 
         /// <summary>
