@@ -13,19 +13,10 @@ namespace SWDSInternalLib
     }
 
     /// <summary>
-    /// Names the caller and the interfaces it asks for.
+    /// What GetToken hands back to be passed on to the drag callback's registration.
     /// </summary>
     public class Token
     {
-        public Token(string name, string[] interfaces)
-        {
-            Name = name;
-            Interfaces = interfaces;
-        }
-
-        public string Name { get; }
-
-        public string[] Interfaces { get; }
     }
 
     /// <summary>

@@ -60,8 +60,6 @@ namespace SolidWorks.Interop.sldworks
         private readonly Dictionary<string, List<string>> m_references = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<int, CustomDragCallbackHandler> m_dragHandlers = new Dictionary<int, CustomDragCallbackHandler>();
         private ModelDoc2 m_activeDoc;
-        private object m_addinCallbacks;
-        private int m_addinCookie;
 
         public SldWorks()
         {
@@ -98,16 +96,14 @@ namespace SolidWorks.Interop.sldworks
         /// </summary>
         public Form MainWindow { get; }
 
+        public bool Visible { get; set; }
+
         /// <summary>
         /// The host's revision, major.minor.service.
         /// </summary>
-        public string Revision { get; set; } = "32.0.0";
-
-        public bool Visible { get; set; }
-
         public string RevisionNumber()
         {
-            return Revision;
+            return "32.0.0";
         }
 
         public ModelDoc2 GetOpenDocumentByName(string DocumentName)
@@ -241,8 +237,6 @@ namespace SolidWorks.Interop.sldworks
 
         public bool SetAddinCallbackInfo(int ModuleHandle, object AddinCallbacks, int Cookie)
         {
-            m_addinCallbacks = AddinCallbacks;
-            m_addinCookie = Cookie;
             return true;
         }
 
@@ -253,7 +247,7 @@ namespace SolidWorks.Interop.sldworks
 
         public Token GetToken(string name, string[] interfaces)
         {
-            return new Token(name, interfaces);
+            return new Token();
         }
 
         public void RegisterCustomDragCallback(Token token, int cookie, CustomDragCallbackHandler handler)
