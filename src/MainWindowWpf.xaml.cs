@@ -614,7 +614,7 @@ namespace sld3DExpExchangeAddin
 
         /// <summary>
         /// A folder is a valid package only when it has a ".XCADExchange" subfolder holding exactly
-        /// one *.json file at any depth. Zero or several return false.
+        /// one MappingInfo.json at any depth. Zero or several return false.
         /// </summary>
         private bool loadWorkspaceInGrid(string strWSDir)
         {
@@ -629,7 +629,7 @@ namespace sld3DExpExchangeAddin
             string _strWSAppDir = strWSDir + "\\.XCADExchange";
             if (!Directory.Exists(_strWSAppDir)) return blnRet;
 
-            var folder = Directory.GetFiles(_strWSAppDir, "*.json", SearchOption.AllDirectories).Select(x => Path.GetFullPath(x)).ToArray();
+            var folder = Directory.GetFiles(_strWSAppDir, "MappingInfo.json", SearchOption.AllDirectories).Select(x => Path.GetFullPath(x)).ToArray();
             if (folder.Count() <= 0) return blnRet;
 
             if (folder.Length == 0) return blnRet;

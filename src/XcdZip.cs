@@ -84,10 +84,9 @@ namespace sld3DExpExchangeAddin
 
             m_ZippedFile = new ZippedFile(m_zipDiskFile, strZipFile); 
 
-            // The search is recursive and matches any .json file, not only one named
-            // MappingInfo.json. One stray JSON anywhere in the package makes the count 2 and the
-            // load fails.
-            m_arrMappingInfo = m_zipArchive.GetFiles(true, "*.json");
+            // The search is recursive and matches only files named MappingInfo.json, so other
+            // JSON files in the package are not counted.
+            m_arrMappingInfo = m_zipArchive.GetFiles(true, "MappingInfo.json");
 
             // Only exactly one match is accepted. Zero or several leave MappingInfoPath unchanged
             // and return false.

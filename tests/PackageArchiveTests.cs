@@ -46,9 +46,9 @@ namespace sld3DExpExchangeAddin.Tests
         }
 
         [Fact]
-        public void PackageWithOneMappingInfoIsAccepted()
+        public void PackageWithOneMappingInfoAndOtherJsonIsAccepted()
         {
-            string package = MakePackage(".XCADExchange/MappingInfo.json", "files/part.sldprt");
+            string package = MakePackage(".XCADExchange/MappingInfo.json", "files/part.sldprt", "files/other.json");
 
             var zip = new XcdZip();
 
@@ -58,8 +58,8 @@ namespace sld3DExpExchangeAddin.Tests
 
         [Theory]
         [InlineData("files/part.sldprt")]
-        [InlineData(".XCADExchange/MappingInfo.json", "files/other.json")]
-        public void PackageWithoutOrWithSeveralJsonFilesIsRefused(params string[] entries)
+        [InlineData(".XCADExchange/MappingInfo.json", "old/MappingInfo.json")]
+        public void PackageWithoutOrWithSeveralMappingInfosIsRefused(params string[] entries)
         {
             var zip = new XcdZip();
 
