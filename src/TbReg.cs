@@ -50,11 +50,11 @@ namespace sld3DExpExchangeAddin
                 {
 
                     StringBuilder outBuf = new StringBuilder(255);
-                    GetPrivateProfileString("OEMNAME", "OEMREGISTRYNAME", "NONE", outBuf, 255, filePath);
+                    GetPrivateProfileString("OEMNAME", "OEMREGISTRYNAME", "", outBuf, 255, filePath);
 
                     string rootName = outBuf.ToString();
-                    // The "NONE" default has only four characters, yet it passes this length test
-                    // and becomes the root when the key is absent from an existing reg.ini.
+                    // The empty default fails this length test, so a reg.ini without the key
+                    // leaves "solidworks" as the root.
                     if (rootName.Length > 3)
                     {
                         sRootRegistryName = rootName;
@@ -72,10 +72,11 @@ namespace sld3DExpExchangeAddin
         {
             string sKey = "software\\" + _appname + "\\" + sPreviousVersion + "\\" + _subkey;
             string path = @sKey;
-            RegistryKey rk = Registry.CurrentUser.OpenSubKey(path, bReadOnly);
+            RegistryKey rk = Registry.CurrentUser.OpenSubKey(path, !bReadOnly);
             if (rk != null)
             {
                 oKeyValue = rk.GetValue(@sKeyName);
+                rk.Close();
                 if (oKeyValue != null)
                 {
                     return true;
@@ -97,20 +98,22 @@ namespace sld3DExpExchangeAddin
             try
             {
                 string path = @sKey;
-                rk = Registry.CurrentUser.OpenSubKey(path, bReadOnly);
+                rk = Registry.CurrentUser.OpenSubKey(path, !bReadOnly);
                 if (rk != null)
                 {
                     oRes = rk.GetValue(@sKeyName);
+                    rk.Close();
                     if (oRes != null)
                     {
                         return oRes;
                     }
                 }
 
-                rk = Registry.LocalMachine.OpenSubKey(path, bReadOnly);
+                rk = Registry.LocalMachine.OpenSubKey(path, !bReadOnly);
                 if (rk != null)
                 {
                     oRes = rk.GetValue(@sKeyName);
+                    rk.Close();
                     if (oRes != null)
                     {
                         return oRes;
@@ -187,6 +190,7 @@ namespace sld3DExpExchangeAddin
                 rk = Registry.CurrentUser.CreateSubKey(sKey);
             }
             rk.SetValue(@sKeyName, sValue);
+            rk.Close();
         }
     }
 }
