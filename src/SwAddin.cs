@@ -487,12 +487,15 @@ namespace sld3DExpExchangeAddin
                     externalReferenceOption.Configuration = "Default";
                     externalReferenceOption.NeedSuppress = true;
                     swAssemblyDocument.GetExternalFeatureReferences2(externalReferenceOption);
+                    swAssemblyDocument.CloseDoc();
+                    Marshal.ReleaseComObject(swDocMgrExt);
                     Marshal.ReleaseComObject(swDocMgr);
                     return (externalReferenceOption.ExternalReferences);
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                System.Windows.Forms.MessageBox.Show(e.Message, "SOLIDWORKS");
             }
             return null;
         }
@@ -515,8 +518,9 @@ namespace sld3DExpExchangeAddin
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                System.Windows.Forms.MessageBox.Show(e.Message, "SOLIDWORKS");
             }
             return FilesDependency;
         }
@@ -858,6 +862,7 @@ namespace sld3DExpExchangeAddin
                             if (swDMDocumentNew != null)
                             {
                                 image = PictureDispConverter.Convert(swDMDocumentNew.GetPreviewBitmap(out retPreviewError));
+                                swDMDocumentNew.CloseDoc();
                                 if (image != null)
                                 {
                                     // convert System.Drawing.Image to System.Windows.Media.ImageSource

@@ -33,6 +33,7 @@ namespace SolidWorks.Interop.swdocumentmgr
 
     public interface SwDMDocument
     {
+        void CloseDoc();
     }
 
     public interface SwDMDocument10 : SwDMDocument
