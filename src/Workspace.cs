@@ -275,8 +275,8 @@ namespace sld3DExpExchangeAddin
             DtWSData.Columns.Add("purpose_key", typeof(string));  //readonly, edit, exclude
         }
         /// <summary>
-        /// This path-based overload always returns false, even when loading succeeds. Callers must
-        /// inspect the table instead.
+        /// Returns true once the mapping file has been read into the table; false when it is
+        /// missing or cannot be loaded.
         /// </summary>
         public bool setupWorkspace(string filePathMappingInfo)
         {
@@ -292,7 +292,7 @@ namespace sld3DExpExchangeAddin
                 string strDataFromJpgk = stgData.ReadToEnd();
                 stgData.Close();
                 loadJasonInDataTable(strDataFromJpgk);
-
+                bReturn = true;
             }
             catch (Exception ex)
             {
@@ -310,9 +310,13 @@ namespace sld3DExpExchangeAddin
             m_lastAccessTime = jasonFileAbstract.LastWriteDateTime.ToString();
             m_packageSize = jasonFileAbstract.Size.ToString();
             jsonStream = jasonFileAbstract.OpenRead();
-            // A zero-size package returns false before any columns are created.
+            // A zero-size package closes the stream and returns false before any columns are
+            // created.
             if (jasonFileAbstract.Size == 0 || jsonStream == null)
+            {
+                jsonStream?.Close();
                 return bReturn;
+            }
 
             setdatagridTable();
             try

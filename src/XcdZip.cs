@@ -48,13 +48,14 @@ namespace sld3DExpExchangeAddin
 
                 DiskFolder sFldToZip = new DiskFolder(strZipFolder);
                 ZipArchive newZip = new ZipArchive(new DiskFile(strZipFile));
-                // Errors are shown in a message box and swallowed, so the caller cannot tell
-                // whether the archive was written.
+                // Errors are shown in a message box and thrown on, so the caller does not go on
+                // as if the archive was written.
                 sFldToZip.CopyFilesTo(newZip, true, true);
             }
             catch (Exception ex)
             {
                 System.Windows.Forms.MessageBox.Show(ex.Message, "SOIDLWORKS");
+                throw;
             }
         }
 

@@ -243,7 +243,7 @@ namespace sld3DExpExchangeAddin
         }
         /// <summary>
         /// An entry without a Name attribute adds null to the list. A missing registry shows a
-        /// message, and the load failure then shows a second one.
+        /// message and returns the empty list.
         /// </summary>
         public List<string> getWorkspaceNames()
         {
@@ -251,8 +251,8 @@ namespace sld3DExpExchangeAddin
             string xmlPath = MainWindowWpf.getWorksXMLPath();
             if (!File.Exists(xmlPath))
             {
-                // No return here, so execution continues into the load below, which throws.
                 MessageBox.Show(MainWindowWpf.ResString.GetResourceString(ResourceStrings.Invalid_file_path) + "  " + xmlPath);
+                return lstWorkspaceNames;
             }
             try
             {
