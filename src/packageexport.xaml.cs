@@ -174,6 +174,9 @@ namespace sld3DExpExchangeAddin
                 {
                     // Copy file from outside WorkSpace to WorkSpace
                     string fileName = System.IO.Path.GetFileName(refPath);
+                    // A reference whose row the user unticked is neither copied nor repointed.
+                    if (PackageWorkspace.DtWSData.AsEnumerable().Any(x => string.Compare(x.Field<string>("fileName"), fileName, StringComparison.OrdinalIgnoreCase) == 0 && Equals(x["IsSelected"], false)))
+                        continue;
                     // is there the copy already inside the local workspace ?
                     string copyPath = Directory.GetFiles(PackageWorkspace.CurrentWSLocalFolder, fileName, SearchOption.AllDirectories).FirstOrDefault();
 
@@ -184,13 +187,13 @@ namespace sld3DExpExchangeAddin
                         try
                         {
                             // Overwrite is on, so an existing file at the destination is replaced.
-                            // An IOException only shows a message, and the reference is still
-                            // repointed afterwards.
+                            // An IOException shows a message, and the reference is left as it is.
                             System.IO.File.Copy(refPath, filedest, true);
                         }
                         catch (IOException ex)
                         {
                             MessageBox.Show(ex.Message);
+                            continue;
                         }
 
                         // rc is overwritten for each copied reference, so the method returns the
@@ -434,6 +437,10 @@ namespace sld3DExpExchangeAddin
 
         private void btnReload_Click(object sender, RoutedEventArgs e)
         {
+            if (PackageWorkspace == null)
+            {
+                return;
+            }
             updateComments();
             var noOfOutSideWS = (from row in PackageWorkspace.m_dtWSData.AsEnumerable() where row.Field<string>(gridColumnNO.Comment.ToString()) == MainWindowWpf.ResString.GetResourceString(ResourceStrings.Outside_Workspace) select row).Count();
         }
@@ -460,9 +467,9 @@ namespace sld3DExpExchangeAddin
             {
                 string cellBCVal = row[Convert.ToInt32(gridColumnNO.Comment)].ToString();
 
-                // The comment is compared with the literal "Outside Workspace", ignoring case.
-                // Rows are only affected when the resource string produced exactly that text.
-                if (string.Compare("Outside Workspace", cellBCVal, StringComparison.OrdinalIgnoreCase) == 0)
+                // The comment is compared, ignoring case, with the same resource string that
+                // updateComments writes.
+                if (string.Compare(MainWindowWpf.ResString.GetResourceString(ResourceStrings.Outside_Workspace), cellBCVal, StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     row[Convert.ToInt32(gridColumnNO.IsSelected)] = true;
                 }
@@ -480,7 +487,7 @@ namespace sld3DExpExchangeAddin
             {
                 string cellBCVal = row[Convert.ToInt32(gridColumnNO.Comment)].ToString();
 
-                if (string.Compare("Outside Workspace", cellBCVal, StringComparison.OrdinalIgnoreCase) == 0)
+                if (string.Compare(MainWindowWpf.ResString.GetResourceString(ResourceStrings.Outside_Workspace), cellBCVal, StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     row[Convert.ToInt32(gridColumnNO.IsSelected)] = false;
                 }

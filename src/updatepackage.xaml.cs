@@ -146,8 +146,8 @@ namespace sld3DExpExchangeAddin
                 {
                     string fileNameLower = filename.ToLower();
                     // The key is the lowercased file name. If two subfolders contain files with
-                    // the same name, Add throws and the whole load fails.
-                    filePathlist.Add(fileNameLower,strFilePath);
+                    // the same name, the later path replaces the earlier one.
+                    filePathlist[fileNameLower] = strFilePath;
                     // Rows are matched by file name ignoring case, and only the first matching row
                     // receives the path. Duplicate names therefore share a single FilePath.
                     var rows = PackageSelected.DtWSData.AsEnumerable().Where(x => string.Compare(x.Field<string>("fileName"), filename, StringComparison.OrdinalIgnoreCase) == 0);
@@ -259,13 +259,12 @@ namespace sld3DExpExchangeAddin
 
         /// <summary>
         /// Returns the Status of the first workspace row whose name matches, ignoring case. Returns
-        /// an empty string when nothing matches or fileName is empty. PackageWorkspace must not be
-        /// null.
+        /// an empty string when nothing matches, fileName is empty or no local workspace is set.
         /// </summary>
         private string getWorkspaceFileStatus(string fileName)
         {
             string status = "";
-            if (string.IsNullOrEmpty(fileName))
+            if (string.IsNullOrEmpty(fileName) || PackageWorkspace == null)
             {
                 return status;
             }
