@@ -266,7 +266,7 @@ namespace sld3DExpExchangeAddin
             String fileToAdd = selectedFile;
             if (false == File.Exists(fileToAdd))
             {
-                Notifier.ShowDialog(MainWindowWpf.ResString.GetResourceString(ResourceStrings.File_not_found), Path.GetFileName(RootFilePath) + " " + MainWindowWpf.ResString.GetResourceString(ResourceStrings.File_not_found), Notifier.Type.ERROR,
+                Notifier.ShowDialog(MainWindowWpf.ResString.GetResourceString(ResourceStrings.File_not_found), Path.GetFileName(fileToAdd) + " " + MainWindowWpf.ResString.GetResourceString(ResourceStrings.File_not_found), Notifier.Type.ERROR,
                     "SOLIDWORKS", BackDialogStyle.None, null);
 
                 return rtnStatus;
@@ -280,7 +280,6 @@ namespace sld3DExpExchangeAddin
                 try
                 {
                     rtnStatus = SwAddin.FileSaveAs(fileToAdd, destnFile);
-                    rtnStatus = true;
                 }
                 catch (IOException e)
                 {
@@ -304,7 +303,7 @@ namespace sld3DExpExchangeAddin
             String fileToAdd = selectedFile;
             if (false == File.Exists(fileToAdd))
             {
-                Notifier.ShowDialog(MainWindowWpf.ResString.GetResourceString(ResourceStrings.File_not_found), Path.GetFileName(RootFilePath) + " " + MainWindowWpf.ResString.GetResourceString(ResourceStrings.File_not_found), Notifier.Type.ERROR,
+                Notifier.ShowDialog(MainWindowWpf.ResString.GetResourceString(ResourceStrings.File_not_found), Path.GetFileName(fileToAdd) + " " + MainWindowWpf.ResString.GetResourceString(ResourceStrings.File_not_found), Notifier.Type.ERROR,
                     "SOLIDWORKS", BackDialogStyle.None, null);
 
                 return rtnStatus;

@@ -29,11 +29,13 @@ namespace sld3DExpExchangeAddin
         }
 
         /// <summary>
-        /// Detaches the WPF host from the panel before the base handle teardown runs.
+        /// Detaches the WPF host from the panel and disposes it before the base handle teardown
+        /// runs.
         /// </summary>
         protected override void OnHandleDestroyed(EventArgs e)
         {
             panelMain.Controls.Remove(this.m_elementHost);
+            this.m_elementHost?.Dispose();
             base.OnHandleDestroyed(e);
         }
 

@@ -342,6 +342,7 @@ namespace sld3DExpExchangeAddin
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message + ResString.GetResourceString(ResourceStrings.Failed_to_copy), "SOLIDWORKS");
+                throw;
             }
         }
         
@@ -805,6 +806,7 @@ namespace sld3DExpExchangeAddin
                 m_AddFilesMenu.Loaded += M_AddFilesMenu_Loaded;
                 OpenWorkspaceMenu.Loaded += OpenWorkspaceMenu_Loaded;
                 dgvMainWindowContextMenu.Loaded += DgvMainWindowContextMenu_Loaded;
+                lblTempUiUpdater.IsEnabledChanged -= LblTempUiUpdater_IsEnabledChanged;
                 lblTempUiUpdater.IsEnabledChanged += LblTempUiUpdater_IsEnabledChanged;
 
                 BetaTest = getRegKey("beta");
@@ -857,6 +859,7 @@ namespace sld3DExpExchangeAddin
 
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
+            lblTempUiUpdater.IsEnabledChanged -= LblTempUiUpdater_IsEnabledChanged;
             if (Application.Current.MainWindow != null)
             {
                 Application.Current.Shutdown();
@@ -1136,8 +1139,8 @@ namespace sld3DExpExchangeAddin
         }
 
         /// <summary>
-        /// A name missing from the dictionary throws KeyNotFoundException, which the empty catch
-        /// swallows, so nothing happens.
+        /// A name missing from the dictionary throws KeyNotFoundException; that and a failed
+        /// delete are shown in a message.
         /// </summary>
         public void deleteWorkspaceFolder(string strWorkspacename)
         {
@@ -1152,10 +1155,9 @@ namespace sld3DExpExchangeAddin
                 }
 
                 var folderInfo = new DirectoryInfo(folderpath);
-                // Clears read-only on the current package's rows with permission "Read Only" so
-                // the recursive delete can remove them; this uses the open package, not the named
-                // one.
-                markFileFileAttributes("Read Only", FileAttributes.Normal);
+                // Clears read-only on the current package's read-only rows so the recursive delete
+                // can remove them; this uses the open package, not the named one.
+                markFileFileAttributes(ResString.GetResourceString(ResourceStrings.ReadOnly), FileAttributes.Normal);
                 folderInfo.Delete(true);
                 if (m_dicWrkspsName_FldrPath.ContainsKey(strWSname))
                 {
@@ -1169,8 +1171,9 @@ namespace sld3DExpExchangeAddin
                     Notifier.ShowDialog(ResString.GetResourceString(ResourceStrings.Deleted_package_folder), strWSname + " " + ResString.GetResourceString(ResourceStrings.Deleted_package_folder_msg), Notifier.Type.MSG, "SOLIDWORKS", BackDialogStyle.None);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "SOLIDWORKS");
             }
         }
 
@@ -1718,9 +1721,9 @@ namespace sld3DExpExchangeAddin
                 {
                     m_listWSfolders.Add(wssName);
                 }
-                if (!OpenWorkspaceMenu.Items.Contains(wssName))
+                if (!OpenWorkspaceMenu.Items.OfType<MenuItem>().Any(item => (item.Tag as string) == wssName))
                 {
-                    OpenWorkspaceMenu.Items.Add(wssName);
+                    addOpenWorkspaceMenu(wssName, wssName);
                 }
 
                 if (m_dicWrkspsName_FldrPath.ContainsKey(wssName))
@@ -1810,7 +1813,7 @@ namespace sld3DExpExchangeAddin
 
                     var strDeleteMsg = ResString.GetResourceString(ResourceStrings.Workspace_Q_delete);
                     // The dictionary and XML entries are removed before the folder delete; a
-                    // failed delete is swallowed and the package still closes.
+                    // failed delete is shown and the package still closes.
                     bool? blnRet = Notifier.ShowDialog("", strWSname, Notifier.Type.DELPKG, "SOLIDWORKS", m_backDlgStyle, m_parentWindow);
                     if (blnRet == true)
                     {
@@ -1823,13 +1826,14 @@ namespace sld3DExpExchangeAddin
                         try
                         {
                             var folderInfo = new DirectoryInfo(m_curWrkSpc.CurrentWSLocalFolder);
-                            markFileFileAttributes("Read Only", FileAttributes.Normal);
+                            markFileFileAttributes(ResString.GetResourceString(ResourceStrings.ReadOnly), FileAttributes.Normal);
                             var folderName = folderInfo.Parent.ToString();
                             folderInfo.Delete(true);
                             tslabel_Status.Text = ResString.GetResourceString(ResourceStrings.Package_deleted);
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            MessageBox.Show(ex.Message, "SOLIDWORKS");
                         }
                         dgvSelectedWrkSpc.ItemsSource = null;
                         dgvSelectedWrkSpc.Items.Clear();
