@@ -175,7 +175,7 @@ namespace sld3DExpExchangeAddin
                     // Copy file from outside WorkSpace to WorkSpace
                     string fileName = System.IO.Path.GetFileName(refPath);
                     // A reference whose row the user unticked is neither copied nor repointed.
-                    if (PackageWorkspace.DtWSData.AsEnumerable().Any(x => string.Compare(x.Field<string>("fileName"), fileName, StringComparison.OrdinalIgnoreCase) == 0 && Equals(x["IsSelected"], false)))
+                    if (PackageWorkspace.DtWSData.AsEnumerable().Any(x => string.Compare(x.Field<string>("fileName"), fileName, StringComparison.OrdinalIgnoreCase) == 0 && !x.Field<bool>("IsSelected")))
                         continue;
                     // is there the copy already inside the local workspace ?
                     string copyPath = Directory.GetFiles(PackageWorkspace.CurrentWSLocalFolder, fileName, SearchOption.AllDirectories).FirstOrDefault();
