@@ -94,7 +94,6 @@ namespace sld3DExpExchangeAddin
             // DocView, so the caller must do that. It always returns true.
             if (m_openModelViews.Contains(mView))
             {
-                DocView mydocView = (DocView)m_openModelViews[mView];
                 m_openModelViews.Remove(mView);
                 mView = null;
             }
@@ -111,7 +110,7 @@ namespace sld3DExpExchangeAddin
             :base( modDoc,  addin)
         {
             m_PartDoc = (PartDoc)m_document;
-            m_modDocPart = (ModelDoc2)modDoc;
+            m_modDocPart = modDoc;
         }
 
         public override bool AttachEventHandlers()
@@ -199,7 +198,7 @@ namespace sld3DExpExchangeAddin
             : base(modDoc, addin)
         {
             m_AssemblyDoc = (AssemblyDoc)m_document;
-            m_modDocAssembly = (ModelDoc2)modDoc;
+            m_modDocAssembly = modDoc;
         }
 
         public override bool AttachEventHandlers()
@@ -235,7 +234,7 @@ namespace sld3DExpExchangeAddin
 
         int M_AssemblyDoc_AddItemNotify(int EntityType, String itemName)
         {
-            var sdf = m_AssemblyDoc.GetComponentByName(itemName);
+            m_AssemblyDoc.GetComponentByName(itemName);
 
             return 0;
 

@@ -542,8 +542,6 @@ namespace sld3DExpExchangeAddin
 
             if (MainWindowWpf.CurrentWS != null)
             {
-                String RootFileName = Path.GetFileName(this.RootFilePath);
-
                 // The pattern lists only all-upper and all-lower extensions, so mixed-case
                 // extensions are not found.
                 IEnumerable<string> wsRefFilesCollection = Utils.GetFiles(MainWindowWpf.CurrentWS.CurrentWSLocalFolder, @"\.SLDPRT|\.sldprt|\.SLDASM|\.sldasm|\.SLDDRW|\.slddrw", SearchOption.AllDirectories);

@@ -66,12 +66,10 @@ namespace sld3DExpExchangeAddin
                 currentWorkspaceName = tbworspaceName.Text;
                 string workspaceFolder = this.textBoxWSFolder.Text;
                 string newworspacePath = workspaceFolder + "\\" + currentWorkspaceName;
-                string dirName = currentWorkspaceName;
                 // A folder with this name can exist without being registered. A tick count is then
                 // appended so extraction goes to a fresh folder.
                 if (System.IO.Directory.Exists(newworspacePath) == true)
                 {
-                    dirName = dirName + System.DateTime.Now.Ticks.ToString();
                     currentWorkspaceFolder = m_CXcdZip.extractZip(workspaceFolder + "\\", currentWorkspaceName + System.DateTime.Now.Ticks.ToString());
                 }
                 else

@@ -172,7 +172,6 @@ namespace sld3DExpExchangeAddin
             {
                 var _xmlDoc_ws = new XmlDocument();
                 _xmlDoc_ws.Load(m_workspaceXmlPath);
-                var _xmlnode_root = _xmlDoc_ws.DocumentElement.SelectSingleNode("Workspaces");
                 foreach (XmlNode _xmlnode_main in _xmlDoc_ws.DocumentElement.ChildNodes)
                 {
                     string strName = _xmlnode_main.Attributes["Name"]?.InnerText;
@@ -757,8 +756,6 @@ namespace sld3DExpExchangeAddin
             tbWrkSpcName.Text = packageName;
             WrkspaceName = packageName;
 
-            var height = SpBottom.Height;
-
             dgvSelectedWrkSpc.Height = GridTop.ActualHeight - 125 - 65;
             SpTopOut.Visibility = Visibility.Collapsed;
             GridTop.RowDefinitions[0].Height = new GridLength(0);
@@ -1228,7 +1225,6 @@ namespace sld3DExpExchangeAddin
             // m_AddFilesMenu must already exist (it is created by the AddFilesMenu getter during
             // binding).
             m_AddFilesMenu.Items.Clear();
-            var openFilenanmes = new List<string>();
             var openFileList = SwAddin.getOpenFileNames();
             foreach (string filename in openFileList)
             {
@@ -1274,7 +1270,6 @@ namespace sld3DExpExchangeAddin
                 MessageBox.Show(menu.Tag.ToString());
             }
             else return;
-            string strHeader = menu.Tag.ToString();
             string strassemblyFile = menu.ToolTip.ToString();
             var subassemblyFile = Path.GetFileName(strassemblyFile);
             var partFile = "";
@@ -1811,7 +1806,6 @@ namespace sld3DExpExchangeAddin
                         return;
                     }
 
-                    var strDeleteMsg = ResString.GetResourceString(ResourceStrings.Workspace_Q_delete);
                     // The dictionary and XML entries are removed before the folder delete; a
                     // failed delete is shown and the package still closes.
                     bool? blnRet = Notifier.ShowDialog("", strWSname, Notifier.Type.DELPKG, "SOLIDWORKS", m_backDlgStyle, m_parentWindow);
@@ -2510,7 +2504,6 @@ namespace sld3DExpExchangeAddin
         private void dgvContextMenuRemove(object sender, RoutedEventArgs e)
         {
             if (dgvSelectedWrkSpc.SelectedItem == null) return;
-            var selectedRows = dgvSelectedWrkSpc.SelectedItems.Count;
             List<DataRowView> list = new List<DataRowView>();
             for (int r = 0; r < dgvSelectedWrkSpc.SelectedItems.Count; r++)
             {
@@ -2626,7 +2619,6 @@ namespace sld3DExpExchangeAddin
                 {
                     menu.IsEnabled = true;
                     var count = 0;
-                    var openFilenanmes = new List<string>();
                     var openFileList = SwAddin.getOpenFileNames();
                     foreach (string filename in openFileList)
                     {
@@ -2740,7 +2732,6 @@ namespace sld3DExpExchangeAddin
             // Drops the image reference before collection so released thumbnails can be reclaimed.
             if (ttImg.Source != null)
             {
-                var bit = ttImg.Source;
                 ttImg.Source = null;
             }
 

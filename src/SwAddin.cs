@@ -963,7 +963,6 @@ namespace sld3DExpExchangeAddin
         /// <returns></returns>
         public bool DetachModelEventHandler(ModelDoc2 modDoc)
         {
-            DocumentEventHandler docHandler = (DocumentEventHandler)openDocs[modDoc];
             openDocs.Remove(modDoc);
             modDoc = null;
             return true;

@@ -133,7 +133,6 @@ namespace sld3DExpExchangeAddin
                     fileExtension == ".sldprt"
                     )
                 {
-                    string strRooNode = Path.GetDirectoryName(strFilePath);
                     string strPhid = "";
                     string status;
                     string action;

@@ -201,7 +201,7 @@ namespace sld3DExpExchangeAddin
                         // copied.
                         rc = SwAddin.SWReplaceReferencedDocument(filePathandName, refPath, filedest);
                         // Now update the file path to the new file
-                        var forBreakingLoop = updateDTFilePathfromRef(filedest);
+                        updateDTFilePathfromRef(filedest);
                     }
                 }
             }
@@ -442,7 +442,6 @@ namespace sld3DExpExchangeAddin
                 return;
             }
             updateComments();
-            var noOfOutSideWS = (from row in PackageWorkspace.m_dtWSData.AsEnumerable() where row.Field<string>(gridColumnNO.Comment.ToString()) == MainWindowWpf.ResString.GetResourceString(ResourceStrings.Outside_Workspace) select row).Count();
         }
 
         #endregion
