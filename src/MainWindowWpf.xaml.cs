@@ -147,8 +147,8 @@ namespace sld3DExpExchangeAddin
             getresourceStrings();
             ToolTip = null;
             getWorkspaceFolder();
-            var XmlWorkspaceInfo = new XmlWorkspaceInfo();
-            m_workspaceXmlPath = XmlWorkspaceInfo.createWorkspaceListXML();
+            var xmlWorkspaceInfo = new XmlWorkspaceInfo();
+            m_workspaceXmlPath = xmlWorkspaceInfo.createWorkspaceListXML();
             // When the panel is hosted without a WPF Application, one is created and kept alive
             // until Shutdown is called explicitly, so closing a dialog does not end it.
             if (Application.Current == null)
@@ -202,14 +202,14 @@ namespace sld3DExpExchangeAddin
                 {
                     removeEmptyDirectory(getWorkspaceFolder());
                 }
-                catch (Exception exception1)
+                catch (Exception exception)
                 {
-                    MessageBox.Show(exception1.Message);
+                    MessageBox.Show(exception.Message);
                 }
             }
-            catch (Exception exceptionData1)
+            catch (Exception exception)
             {
-                MessageBox.Show(exceptionData1.Message, ResString.GetResourceString(ResourceStrings.Title3DExperienceExchange));
+                MessageBox.Show(exception.Message, ResString.GetResourceString(ResourceStrings.Title3DExperienceExchange));
             }
 
             // The menu lists every name in the dictionary, followed by the browse entry added by
@@ -470,22 +470,22 @@ namespace sld3DExpExchangeAddin
                     }
                 }
             }
-            catch (Exception exceptio)
+            catch (Exception exception)
             {
-                MessageBox.Show(exceptio.Message, "SOLIDWORKS");
+                MessageBox.Show(exception.Message, "SOLIDWORKS");
             }
 
             // Row counter kept in step with the foreach so the same row can be indexed through
             // Rows[...].
-            var parentFileStatus = -1;
+            var rowIndex = -1;
 
             foreach (DataRow row in m_curWrkSpc.DtWSData.Rows)
             {
-                parentFileStatus++;
+                rowIndex++;
                 // gridColumnNO values are used as column indexes, so the enum order must match the
                 // DtWSData column order.
                 var filename = row.ItemArray[Convert.ToInt32(gridColumnNO.fileName)].ToString();
-                var filepath = m_curWrkSpc.DtWSData.Rows[parentFileStatus][Convert.ToInt32(gridColumnNO.filePath)].ToString();
+                var filepath = m_curWrkSpc.DtWSData.Rows[rowIndex][Convert.ToInt32(gridColumnNO.filePath)].ToString();
                 var tempfilename = filename.ToLower();
                 // Duplicate file names are judged only once; later rows with the same name keep
                 // whatever Status they already had.
@@ -494,37 +494,37 @@ namespace sld3DExpExchangeAddin
                 // Status precedence, in order: read-only permission, then missing file (Excluded
                 // when purpose_key is "exclude", otherwise Deleted), then open with unsaved changes
                 // (Modified*), then Added permission, then the MD5 comparison.
-                if (m_curWrkSpc.DtWSData.Rows[parentFileStatus][Convert.ToInt32(gridColumnNO.permission)].ToString() == READONLY)
+                if (m_curWrkSpc.DtWSData.Rows[rowIndex][Convert.ToInt32(gridColumnNO.permission)].ToString() == READONLY)
                 {
-                    m_curWrkSpc.DtWSData.Rows[parentFileStatus][Convert.ToInt32(gridColumnNO.Status)] = READONLY;
+                    m_curWrkSpc.DtWSData.Rows[rowIndex][Convert.ToInt32(gridColumnNO.Status)] = READONLY;
                     continue;
                 }
 
                 if (String.IsNullOrEmpty(filepath) || !File.Exists(filepath))
                 {
-                    if (string.Compare(m_curWrkSpc.DtWSData.Rows[parentFileStatus][Convert.ToInt32(gridColumnNO.purpose_key)].ToString(), "exclude", StringComparison.OrdinalIgnoreCase) == 0) {
-                        m_curWrkSpc.DtWSData.Rows[parentFileStatus][Convert.ToInt32(gridColumnNO.Status)] = EXCLUDED;
+                    if (string.Compare(m_curWrkSpc.DtWSData.Rows[rowIndex][Convert.ToInt32(gridColumnNO.purpose_key)].ToString(), "exclude", StringComparison.OrdinalIgnoreCase) == 0) {
+                        m_curWrkSpc.DtWSData.Rows[rowIndex][Convert.ToInt32(gridColumnNO.Status)] = EXCLUDED;
                         continue;
                     }
-                    m_curWrkSpc.DtWSData.Rows[parentFileStatus][Convert.ToInt32(gridColumnNO.Status)] = DELETED;
+                    m_curWrkSpc.DtWSData.Rows[rowIndex][Convert.ToInt32(gridColumnNO.Status)] = DELETED;
                     continue;
                 }
 
                 if (!String.IsNullOrEmpty(filepath) && SwAddin.isFileOpenInSW(filepath) && SwAddin.isFileDirtyInSW(filepath))
                 {
-                    m_curWrkSpc.DtWSData.Rows[parentFileStatus][Convert.ToInt32(gridColumnNO.Status)] = MODIFIEDSTAR;
+                    m_curWrkSpc.DtWSData.Rows[rowIndex][Convert.ToInt32(gridColumnNO.Status)] = MODIFIEDSTAR;
                     continue;
                 }
-                if (m_curWrkSpc.DtWSData.Rows[parentFileStatus][Convert.ToInt32(gridColumnNO.permission)].ToString() == ADDED)
+                if (m_curWrkSpc.DtWSData.Rows[rowIndex][Convert.ToInt32(gridColumnNO.permission)].ToString() == ADDED)
                 {
-                    m_curWrkSpc.DtWSData.Rows[parentFileStatus][Convert.ToInt32(gridColumnNO.Status)] = ADDED;
+                    m_curWrkSpc.DtWSData.Rows[rowIndex][Convert.ToInt32(gridColumnNO.Status)] = ADDED;
                     continue;
                 }
                 if (!string.IsNullOrEmpty(filepath) && File.Exists(filepath))
                 {
                     var md5value = calculateMD5(filepath);
-                    m_curWrkSpc.DtWSData.Rows[parentFileStatus][Convert.ToInt32(gridColumnNO.MD5)] = md5value;
-                    var hashvalue = m_curWrkSpc.DtWSData.Rows[parentFileStatus][Convert.ToInt32(gridColumnNO.hashcode)].ToString();
+                    m_curWrkSpc.DtWSData.Rows[rowIndex][Convert.ToInt32(gridColumnNO.MD5)] = md5value;
+                    var hashvalue = m_curWrkSpc.DtWSData.Rows[rowIndex][Convert.ToInt32(gridColumnNO.hashcode)].ToString();
 
                     // An empty MD5 (the file could not be read) or an empty stored hash marks the
                     // row as Added rather than Modified or Unchanged.
@@ -533,21 +533,21 @@ namespace sld3DExpExchangeAddin
                         // The hex case is ignored, so "AB12…" and "ab12…" count as equal.
                         if (string.Compare(md5value, hashvalue, StringComparison.OrdinalIgnoreCase) == 0)
                         {
-                            m_curWrkSpc.DtWSData.Rows[parentFileStatus][Convert.ToInt32(gridColumnNO.Status)] = UNCHANGED;
+                            m_curWrkSpc.DtWSData.Rows[rowIndex][Convert.ToInt32(gridColumnNO.Status)] = UNCHANGED;
                         }
                         else
                         {
-                            m_curWrkSpc.DtWSData.Rows[parentFileStatus][Convert.ToInt32(gridColumnNO.Status)] = MODIFIED;
+                            m_curWrkSpc.DtWSData.Rows[rowIndex][Convert.ToInt32(gridColumnNO.Status)] = MODIFIED;
                         }
                     }
                     else
                     {
-                        m_curWrkSpc.DtWSData.Rows[parentFileStatus][Convert.ToInt32(gridColumnNO.Status)] = ADDED;
+                        m_curWrkSpc.DtWSData.Rows[rowIndex][Convert.ToInt32(gridColumnNO.Status)] = ADDED;
                     }
 
                     continue;
                 }
-                m_curWrkSpc.DtWSData.Rows[parentFileStatus][Convert.ToInt32(gridColumnNO.Status)] = DELETED;
+                m_curWrkSpc.DtWSData.Rows[rowIndex][Convert.ToInt32(gridColumnNO.Status)] = DELETED;
             }
         }
 
@@ -922,11 +922,11 @@ namespace sld3DExpExchangeAddin
         {
             try
             {
-                const string subkey2 = @"SOFTWARE\SolidWorks\SOLIDWORKS 2026\Sld3dexpexchange";
-                var _key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(subkey2, true);
+                const string subkey = @"SOFTWARE\SolidWorks\SOLIDWORKS 2026\Sld3dexpexchange";
+                var _key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(subkey, true);
                 if (_key == null)
                 {
-                    _key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(subkey2);
+                    _key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(subkey);
                     _key.SetValue(keyName, value);
                 }
                 else
@@ -951,11 +951,11 @@ namespace sld3DExpExchangeAddin
             wrkspaceDfltFldPath += "\\3DEXPERIENCE_Workspace";
             try
             {
-                var subkey2 = @"SOFTWARE\SolidWorks\SOLIDWORKS 2026\Sld3dexpexchange";
-                var _key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(subkey2, true);
+                var subkey = @"SOFTWARE\SolidWorks\SOLIDWORKS 2026\Sld3dexpexchange";
+                var _key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(subkey, true);
                 if (_key == null)
                 {
-                    _key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(subkey2);
+                    _key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(subkey);
                     _key.SetValue("WorkspaceFolderPath", wrkspaceDfltFldPath);
                 }
                 else
@@ -988,8 +988,8 @@ namespace sld3DExpExchangeAddin
             var blnBetaRegSet = false;
             try
             {
-                const string subkey2 = @"SOFTWARE\SolidWorks\SOLIDWORKS 2026\Sld3dexpexchange";
-                var _key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(subkey2, true);
+                const string subkey = @"SOFTWARE\SolidWorks\SOLIDWORKS 2026\Sld3dexpexchange";
+                var _key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(subkey, true);
                 if ((_key != null) && (_key.GetValueNames().Contains(keyValueName)))
                 {
                     var val = _key.GetValue(keyValueName);
@@ -1089,8 +1089,8 @@ namespace sld3DExpExchangeAddin
             }
             else
             {
-                var XmlWorkspaceInfo = new XmlWorkspaceInfo();
-                m_workspaceXmlPath = XmlWorkspaceInfo.createWorkspaceListXML();
+                var xmlWorkspaceInfo = new XmlWorkspaceInfo();
+                m_workspaceXmlPath = xmlWorkspaceInfo.createWorkspaceListXML();
             }
             return m_workspaceXmlPath;
         }
@@ -1122,9 +1122,8 @@ namespace sld3DExpExchangeAddin
             var filelist = Utils.GetFiles(m_curWrkSpc.CurrentWSLocalFolder, "\\.SLDPRT|\\.sldprt|\\.SLDASM|\\.sldasm|\\.SLDDRW|\\.slddrw", SearchOption.AllDirectories);
             foreach (var file in filelist)
             {
-                var file1 = file.ToString();
                 var fileName_A = Path.GetFileName(filePath);
-                var fileName_B = Path.GetFileName(file1);
+                var fileName_B = Path.GetFileName(file);
                 if (string.Compare(fileName_A, fileName_B, StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     bolFound = true;
@@ -1162,8 +1161,8 @@ namespace sld3DExpExchangeAddin
                     MainWindowWpf.ImportPackageCount = m_dicWrkspsName_FldrPath.Count;
                 }
 
-                var XmlWorkspaceInfo = new XmlWorkspaceInfo();
-                if (XmlWorkspaceInfo.deleteWorkspace(strWSname))
+                var xmlWorkspaceInfo = new XmlWorkspaceInfo();
+                if (xmlWorkspaceInfo.deleteWorkspace(strWSname))
                 {
                     Notifier.ShowDialog(ResString.GetResourceString(ResourceStrings.Deleted_package_folder), strWSname + " " + ResString.GetResourceString(ResourceStrings.Deleted_package_folder_msg), Notifier.Type.MSG, "SOLIDWORKS", BackDialogStyle.None);
                 }
@@ -1330,12 +1329,12 @@ namespace sld3DExpExchangeAddin
                 {
                     bool? bln = false;
                     //Logic to decide shal be add / overwrite / replace while adding promts
-                    var filePath1 = m_curWrkSpc.CurrentWSLocalFolder + "\\" + Path.GetFileName(filePath);
+                    var packageFilePath = m_curWrkSpc.CurrentWSLocalFolder + "\\" + Path.GetFileName(filePath);
                     // A file with the same name already in the package root only raises the
                     // overwrite notice and returns without adding.
-                    if (File.Exists(filePath1))
+                    if (File.Exists(packageFilePath))
                     {
-                        Notifier.ShowDialog("", filePath1, Notifier.Type.OVERWRITE, "SOLIDWORKS", m_backDlgStyle, m_parentWindow);
+                        Notifier.ShowDialog("", packageFilePath, Notifier.Type.OVERWRITE, "SOLIDWORKS", m_backDlgStyle, m_parentWindow);
                         return;
                     }
                     else
@@ -1609,8 +1608,8 @@ namespace sld3DExpExchangeAddin
                 // inside it.
                 if (userSelectedPath.Contains(WrkSpceFolderPath))
                 {
-                    var XmlWorkspaceInfo = new XmlWorkspaceInfo();
-                    wsName = XmlWorkspaceInfo.getWorkspceNameofFolder(userSelectedPath);
+                    var xmlWorkspaceInfo = new XmlWorkspaceInfo();
+                    wsName = xmlWorkspaceInfo.getWorkspceNameofFolder(userSelectedPath);
                     if (string.IsNullOrEmpty(wsName))
                     {
                         Notifier.ShowDialog("Edit package", "Selected folder is not present in workspace database", Notifier.Type.ERROR, "SOLIDWORKS", BackDialogStyle.None);
@@ -1814,8 +1813,8 @@ namespace sld3DExpExchangeAddin
                         if (m_dicWrkspsName_FldrPath.ContainsKey(strWSname))
                         {
                             m_dicWrkspsName_FldrPath.Remove(strWSname);
-                            var XmlWorkspaceInfo = new XmlWorkspaceInfo();
-                            XmlWorkspaceInfo.deleteWorkspace(strWSname);
+                            var xmlWorkspaceInfo = new XmlWorkspaceInfo();
+                            xmlWorkspaceInfo.deleteWorkspace(strWSname);
                         }
                         try
                         {
@@ -1912,9 +1911,9 @@ namespace sld3DExpExchangeAddin
                                     {
                                         File.Delete(outfilePatth);
                                     }
-                                    catch (Exception exceptionData1)
+                                    catch (Exception exception)
                                     {
-                                        MessageBox.Show(exceptionData1.Message);
+                                        MessageBox.Show(exception.Message);
                                     }
                                 }
                                 XcdZip.compress(strfolderPath, outfilePatth);
@@ -2123,8 +2122,8 @@ namespace sld3DExpExchangeAddin
                 {
                     m_dicWrkspsName_FldrPath.renameKey(oldName, newName);
                     WrkspaceName = newName;
-                    var XmlWorkspaceInfo = new XmlWorkspaceInfo();
-                    if (XmlWorkspaceInfo.updateWorkspaceNameinXML(oldName, newName))
+                    var xmlWorkspaceInfo = new XmlWorkspaceInfo();
+                    if (xmlWorkspaceInfo.updateWorkspaceNameinXML(oldName, newName))
                     {
                         tslabel_Status.Text = newName + ",  " + ResString.GetResourceString(ResourceStrings.Workspace_name_updated);
                         enumXMLWorkspaces();
@@ -2700,14 +2699,14 @@ namespace sld3DExpExchangeAddin
                                 string tempfilename = filepath.ToLower();
                                 if (m_Dictionary_FilePath_Image.ContainsKey(tempfilename))
                                 {
-                                    var bitmap1 = m_Dictionary_FilePath_Image[tempfilename];
-                                    ttImg.Source = bitmap1;
+                                    var bitmap = m_Dictionary_FilePath_Image[tempfilename];
+                                    ttImg.Source = bitmap;
                                 }
                                 else
                                 {
-                                    var bitmap1 = SwAddin.getThumbnail(filepath);
-                                    ttImg.Source = bitmap1;
-                                    m_Dictionary_FilePath_Image.Add(tempfilename, bitmap1);
+                                    var bitmap = SwAddin.getThumbnail(filepath);
+                                    ttImg.Source = bitmap;
+                                    m_Dictionary_FilePath_Image.Add(tempfilename, bitmap);
                                 }
 
                                 var fileinfo = new System.IO.FileInfo(filepath);

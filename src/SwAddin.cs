@@ -155,10 +155,10 @@ namespace sld3DExpExchangeAddin
                 return bRetval;
             }
             iSwApp.Visible = true;
-            ModelDoc2 modelDocExtension = iSwApp.GetOpenDocumentByName(strFilePath);
-            if (modelDocExtension != null)
+            ModelDoc2 modelDoc = iSwApp.GetOpenDocumentByName(strFilePath);
+            if (modelDoc != null)
             {
-                bRetval = modelDocExtension.GetSaveFlag();
+                bRetval = modelDoc.GetSaveFlag();
             }
             else
             {
@@ -220,8 +220,8 @@ namespace sld3DExpExchangeAddin
                 return bRetval;
             }
             iSwApp.Visible = true;
-            ModelDoc2 modelDocExtension = iSwApp.GetOpenDocumentByName(strFilePath);
-            if (modelDocExtension != null)
+            ModelDoc2 modelDoc = iSwApp.GetOpenDocumentByName(strFilePath);
+            if (modelDoc != null)
             {
                 bRetval = true;
             }
@@ -282,11 +282,11 @@ namespace sld3DExpExchangeAddin
                 System.Windows.Forms.MessageBox.Show(ResString.GetResourceString(ResourceStrings.Invalid_file_path));
                 return bRetval;
             }
-            ModelDoc2 modelDocExtension = null;
-            modelDocExtension = (ModelDoc2)iSwApp.GetOpenDocumentByName(filePathSrc);
-            if (modelDocExtension != null)
+            ModelDoc2 modelDoc = null;
+            modelDoc = (ModelDoc2)iSwApp.GetOpenDocumentByName(filePathSrc);
+            if (modelDoc != null)
             {
-                if (modelDocExtension.SaveAs3(newFilePath, 0, (int)swSaveAsOptions_e.swSaveAsOptions_SaveReferenced) == 0)
+                if (modelDoc.SaveAs3(newFilePath, 0, (int)swSaveAsOptions_e.swSaveAsOptions_SaveReferenced) == 0)
                 {
                     bRetval = true;
                 }

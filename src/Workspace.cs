@@ -185,11 +185,11 @@ namespace sld3DExpExchangeAddin
         /// Each node of every exportdata entry becomes one row unless it is filtered out below.
         /// Afterwards the table is wrapped in a view and a DataSet.
         /// </summary>
-        private void loadJasonInDataTable(string jasonText)
+        private void loadJsonInDataTable(string jsonText)
         {
             // A null JSON result, or a null exportdata, nodes, info or infra, raises here. The
             // callers catch that and show it as a message.
-            m_JpkgInfo = JsonConvert.DeserializeObject<Root>(jasonText);
+            m_JpkgInfo = JsonConvert.DeserializeObject<Root>(jsonText);
             PackageName = m_JpkgInfo.packagename;
             string status = MainWindowWpf.ResString.GetResourceString(ResourceStrings.Skip);
             foreach (Exportdata nodeData in m_JpkgInfo.exportdata)
@@ -290,7 +290,7 @@ namespace sld3DExpExchangeAddin
                 StreamReader stgData = new StreamReader(filePathMappingInfo, Encoding.UTF8, true);
                 string strDataFromJpgk = stgData.ReadToEnd();
                 stgData.Close();
-                loadJasonInDataTable(strDataFromJpgk);
+                loadJsonInDataTable(strDataFromJpgk);
                 bReturn = true;
             }
             catch (Exception ex)
@@ -299,19 +299,19 @@ namespace sld3DExpExchangeAddin
             }
             return bReturn;
         }
-        public bool setupWorkspace(AbstractFile jasonFileAbstract)
+        public bool setupWorkspace(AbstractFile jsonFileAbstract)
         {
             bool bReturn = false;
 
             Stream jsonStream = null;
             // Time and size are captured before the emptiness check, so they are set even for
             // empty packages.
-            m_lastAccessTime = jasonFileAbstract.LastWriteDateTime.ToString();
-            m_packageSize = jasonFileAbstract.Size.ToString();
-            jsonStream = jasonFileAbstract.OpenRead();
+            m_lastAccessTime = jsonFileAbstract.LastWriteDateTime.ToString();
+            m_packageSize = jsonFileAbstract.Size.ToString();
+            jsonStream = jsonFileAbstract.OpenRead();
             // A zero-size package closes the stream and returns false before any columns are
             // created.
-            if (jasonFileAbstract.Size == 0 || jsonStream == null)
+            if (jsonFileAbstract.Size == 0 || jsonStream == null)
             {
                 jsonStream?.Close();
                 return bReturn;
@@ -358,7 +358,7 @@ namespace sld3DExpExchangeAddin
                     }
 
 
-                    loadJasonInDataTable(strDataFromJpgk);
+                    loadJsonInDataTable(strDataFromJpgk);
                     bReturn = true;
                 }
             }

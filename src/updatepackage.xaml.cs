@@ -328,9 +328,9 @@ namespace sld3DExpExchangeAddin
                         return;
                     }
                 }
-                catch (Exception ex1)
+                catch (Exception ex)
                 {
-                    MessageBox.Show(ex1.Message, "SOLIDWORKS");
+                    MessageBox.Show(ex.Message, "SOLIDWORKS");
                 }
             }
             try
