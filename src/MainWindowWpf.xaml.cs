@@ -714,8 +714,6 @@ namespace sld3DExpExchangeAddin
                 btnCancelRename.ToolTip = ResString.GetResourceString(ResourceStrings.ToolTip_RenameCancel);
                 sbtnAddFiles.ToolTip = ResString.GetResourceString(ResourceStrings.ToolTip_Addfiles);
                 sbtnWorkspace.ToolTip = ResString.GetResourceString(ResourceStrings.ToolTip_WorkspaceOptions);
-                sbtnWorkspace.ToolTip = ResString.GetResourceString(ResourceStrings.ToolTip_WorkspaceOptions);
-                sbtnWorkspace.ToolTip = ResString.GetResourceString(ResourceStrings.ToolTip_WorkspaceOptions);
                 btnFilterParts.ToolTip = ResString.GetResourceString(ResourceStrings.ToolTip_FilterParts);
                 btnFilterAssembly.ToolTip = ResString.GetResourceString(ResourceStrings.ToolTip_FilterAssembly);
                 btnFilterDrawing.ToolTip = ResString.GetResourceString(ResourceStrings.ToolTip_FilterDrawing);
